@@ -78,6 +78,7 @@ public class RewardedVideoController : MonoBehaviour
         AdMob.OnRewardedVideoNotShown -= CloseRewardDialog;
         AdMob.OnRewardedVideoNotShown -= CloseSimpleLockDialog;
         AdMob.OnRewardedVideoNotShown -= CloseShopLockDialog;
+        AdMob.OnRewardedVideoShown -= VideoReward;
     }
 
     //Subscribe to AdMob events like a successful or deny show
@@ -318,6 +319,7 @@ public class RewardedVideoController : MonoBehaviour
     public void CloseRewardDialog()
     {
         ClearTimeBasedItem();
+        AdMob.OnRewardedVideoShown -= VideoReward;
         rewardDialogUI.SetActive(false);
     }
 
@@ -325,6 +327,7 @@ public class RewardedVideoController : MonoBehaviour
     {
         // Drops the lock item so that watching from this dialog cannot unlock it as well.
         ClearLockItem();
+        AdMob.OnRewardedVideoShown += VideoReward;
         ShowVideoBanner();
     }
 
