@@ -44,5 +44,6 @@ public class CityScene
     {
         CityScene scene = Build();
         Engine.Frame();
+        CityBlocks.Run(scene);
     }
 }
