@@ -77,12 +77,17 @@ namespace UnityEngine
 
         internal void EnterScene()
         {
+            Register();
+            if (activeInHierarchy)
+                PropagateActive(true);
+        }
+
+        void Register()
+        {
             inScene = true;
             Engine.Register(this);
             foreach (Transform child in transform.Children())
-                child.gameObject.EnterScene();
-            if (transform.parent == null && activeInHierarchy)
-                PropagateActive(true);
+                child.gameObject.Register();
         }
 
         public T AddComponent<T>() where T : Component, new()
