@@ -273,9 +273,9 @@ public class CiDyGraph : MonoBehaviour
             {
                 List<CiDyNode> cycle = cycles[i];
 
-                for (int j = 0; j < cycle.Count - 1; j++)
+                for (int j = 0; j < cycle.Count; j++)
                 {
-                    Debug.DrawLine(cycle[j].position, cycle[j + 1].position, Color.blue);
+                    Debug.DrawLine(cycle[j].position, cycle[(j + 1) % cycle.Count].position, Color.blue);
                 }
             }
         }
@@ -1187,9 +1187,7 @@ public class CiDyGraph : MonoBehaviour
             return false;
         }
 
-        // nodeA with no roads is not angle-tested, but NodeAngleTest would still have checked
-        // nodeB's existing roads.
-        if (nodeA.adjacentNodes.Count >= 1 && NodeAngleTest(ref nodeA, nodeB))
+        if (NodeAngleTest(ref nodeA, nodeB))
         {
             Debug.Log("Angle Test Failed");
             return false;
@@ -1226,12 +1224,10 @@ public class CiDyGraph : MonoBehaviour
     public void CreateRoadFromKnots(CiDyNode nodeA, List<Vector3> knots, float roadWidth, float nodeScale, int roadSegmentLength, int flattenAmount)
     {
         Debug.Log("Creating Knots");
-        // Only a new end node is created. The caller's node is linked to it directly and no edge
-        // is added to graphEdges here.
+        // Only a new end node is created.
         CiDyNode endNode = NewMasterNode(knots[knots.Count - 1], nodeScale);
-        nodeA.AddNode(endNode);
-        endNode.AddNode(nodeA);
         CiDyEdge newEdge = new CiDyEdge(nodeA, endNode);
+        AddEdge(newEdge);
         GameObject roadObject = new GameObject(newEdge.name);
         roadObject.transform.parent = boundaryHolder.transform;
         roadObject.tag = roadTag;
@@ -1268,9 +1264,8 @@ public class CiDyGraph : MonoBehaviour
         Debug.Log("Creating Knots");
         CiDyNode startNode = NewMasterNode(knots[0], nodeScale);
         CiDyNode endNode = NewMasterNode(knots[knots.Count - 1], nodeScale);
-        startNode.AddNode(endNode);
-        endNode.AddNode(startNode);
         CiDyEdge newEdge = new CiDyEdge(startNode, endNode);
+        AddEdge(newEdge);
         GameObject roadObject = new GameObject(newEdge.name);
         roadObject.transform.parent = boundaryHolder.transform;
         roadObject.tag = roadTag;
@@ -1363,7 +1358,8 @@ public class CiDyGraph : MonoBehaviour
 			if (masterGraph.Count > 1) {
 				for (int i = 0; i < masterGraph.Count; i++) {
 					Mesh nodeMesh = masterGraph [i].mFilter.sharedMesh;
-					BlendMesh (nodeMesh, masterGraph [i].position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
+					if (nodeMesh.vertices.Length > 0)
+						BlendMesh (nodeMesh, masterGraph [i].position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
 					curProblems--;
 					blendProgress = Mathf.InverseLerp (totalProblems, 0, curProblems);
 					designer.blendProgress = Mathf.Round (blendProgress * 100);

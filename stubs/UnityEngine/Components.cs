@@ -83,8 +83,15 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
+        Vector3[] m_Vertices = new Vector3[0];
         public int[] triangles = new int[0];
+
+        // As the engine does, vertices hands out and takes in copies of the array
+        public Vector3[] vertices
+        {
+            get { return (Vector3[])m_Vertices.Clone(); }
+            set { m_Vertices = (Vector3[])value.Clone(); }
+        }
     }
 
     public class MeshFilter : Component
