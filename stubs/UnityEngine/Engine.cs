@@ -50,7 +50,6 @@ namespace UnityEngine
             foreach (Behaviour b in live)
                 if (b.IsLive && b.started)
                     b.Message("LateUpdate", null);
-            Time.time += deltaTime;
         }
 
         public static void Clear()

@@ -149,7 +149,6 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
@@ -181,34 +180,22 @@ namespace UnityEngine
         {
             return max <= min ? min : random.Next(min, max);
         }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)random.NextDouble() * (max - min);
-        }
     }
 
+    // Only named, since no window draws the lines.
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
-        public float a;
         readonly string label;
 
-        Color(float r, float g, float b, string label)
+        Color(string label)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            a = 1f;
             this.label = label;
         }
 
-        public static Color red { get { return new Color(1, 0, 0, "red"); } }
-        public static Color green { get { return new Color(0, 1, 0, "green"); } }
-        public static Color blue { get { return new Color(0, 0, 1, "blue"); } }
-        public static Color white { get { return new Color(1, 1, 1, "white"); } }
+        public static Color red { get { return new Color("red"); } }
+        public static Color green { get { return new Color("green"); } }
+        public static Color blue { get { return new Color("blue"); } }
+        public static Color white { get { return new Color("white"); } }
 
         public override string ToString() { return label; }
     }

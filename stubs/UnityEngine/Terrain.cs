@@ -116,7 +116,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
     }
 
     public static class Physics
@@ -139,7 +138,6 @@ namespace UnityEngine
                 {
                     hitInfo.point = new Vector3(origin.x, height, origin.z);
                     hitInfo.distance = distance;
-                    hitInfo.collider = terrain.GetComponent<Collider>();
                     found = true;
                 }
             }
