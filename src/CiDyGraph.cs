@@ -493,9 +493,8 @@ public class CiDyGraph : MonoBehaviour
                     {
                         if (nxtNode.adjacentNodes.Count <= 1)
                         {
-                            cycle.Insert(j, nxtNode);
-                            j++;
-                            nextLeft = GetLeftMost(nextLeft, nxtNode);
+                            // nxtNode is a dead end: turn back to its only neighbour.
+                            nextLeft = nxtNode.adjacentNodes[0];
                         }
                         else
                         {
@@ -597,7 +596,7 @@ public class CiDyGraph : MonoBehaviour
         // another call overwrites Angle.
         curAngleList = curAngleList.OrderBy(x => x.Angle).ToList();
 
-        for (int i = curAngleList.Count - 1; i > 0; i--)
+        for (int i = curAngleList.Count - 1; i >= 0; i--)
         {
             CiDyEdge tmpEdge = new CiDyEdge(srcNode, curAngleList[i]);
             if (IsCycleEdge(tmpEdge, curCycleEdges))
@@ -2365,8 +2364,7 @@ public class CiDyGraph : MonoBehaviour
             refV = q * refV;
         }
 
-        // (-999, 999, -999) marks that no probe hit. The sentinel is returned unchanged and
-        // becomes a path point.
+        // (-999, 999, -999) marks that no probe hit; PlotPath stops sampling there.
         if (optHV != new Vector3(-999, 999, -999))
         {
             return optHV;
@@ -2602,6 +2600,15 @@ public class CiDyGraph : MonoBehaviour
                     newPath2.Add(Dst);
                     changeSample = false;
                 }
+            }
+
+            // A sample that hit no terrain is no path point: the path joins its two ends from here.
+            Vector3 noHit = new Vector3(-999, 999, -999);
+            if (Src == noHit || Dst == noHit)
+            {
+                newPath.Remove(noHit);
+                newPath2.Remove(noHit);
+                break;
             }
         }
 

@@ -332,6 +332,11 @@ public class CityTests : SceneTest
             Assert.Equal(Ground(p.x, p.z).y, p.y, 3);
         // No gap larger than a few probe steps
         Assert.All(path.Zip(path.Skip(1), Flat), step => Assert.True(step <= 4 * Graph.fovRange, "gap " + step));
+
+        // Past the terrain's edge no probe hits: the path joins its two ends directly
+        CiDyNode off1 = Graph.NewMasterNode(new Vector3(1200, 0, 500), 5);
+        CiDyNode off2 = Graph.NewMasterNode(new Vector3(1300, 0, 500), 5);
+        Assert.Equal(new[] { off1.position, off2.position }, Graph.PlotPath(off1, off2));
     }
 
     [Fact]
