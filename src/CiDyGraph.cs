@@ -1136,7 +1136,7 @@ public class CiDyGraph : MonoBehaviour
     {
         // Names come from nodeCount, so "V" + count identifies the node. Many lookups in this
         // class compare names instead of references.
-        GameObject nodeObject = (GameObject)Instantiate(nodePrefab, position, Quaternion.identity);
+        GameObject nodeObject = Instantiate(nodePrefab, position, Quaternion.identity);
         nodeObject.name = "V" + nodeCount;
         // Nodes are ScriptableObjects, so they are created with CreateInstance instead of new.
         CiDyNode newNode = ScriptableObject.CreateInstance<CiDyNode>();
@@ -1314,7 +1314,7 @@ public class CiDyGraph : MonoBehaviour
 					for (int j = 0; j < cells [i].cidyLots.Count; j++) {
 						if (!cells [i].cidyLots [j].empty) {
 							List<Vector3> lot = cells [i].cidyLots [j].lotPrint;
-							BlendPoly (lot, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+							BlendPoly (lot, radius, zBuffer, edgeOffset, smoothBorder);
 						}
 					}
 
@@ -1322,13 +1322,13 @@ public class CiDyGraph : MonoBehaviour
 					for (int j = 0; j < sideWalks.Length; j++) {
 						Mesh sideWalkMesh = sideWalks [j].GetComponent<MeshFilter> ().sharedMesh;
 						if (sideWalkMesh != null) {
-							BlendSideWalk (cells [i].transform.position, sideWalkMesh, (float)cells [i].sideWalkWidth, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+							BlendSideWalk (cells [i].transform.position, sideWalkMesh, cells [i].sideWalkWidth, radius, zBuffer, edgeOffset, smoothBorder);
 						}
 						// Each sidewalk holder must have a child named CornerWalk followed by its
 						// own index, or Find returns null here.
 						sideWalkMesh = sideWalks [j].transform.Find ("CornerWalk" + j).GetComponent<MeshFilter> ().sharedMesh;
 						if (sideWalkMesh != null) {
-							BlendMesh (sideWalkMesh, cells [i].transform.position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
+							BlendMesh (sideWalkMesh, cells [i].transform.position, radius, zBuffer, edgeOffset, smoothBorder, true);
 						}
 					}
 					curProblems--;
@@ -1346,7 +1346,7 @@ public class CiDyGraph : MonoBehaviour
 			for (int i = 0; i < roads.Count; i++) {
 				Mesh roadMesh = roads [i].GetComponent<MeshFilter> ().sharedMesh;
 
-				BlendRoad (roadMesh, roads [i].GetComponent<CiDyRoad> ().width, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+				BlendRoad (roadMesh, roads [i].GetComponent<CiDyRoad> ().width, radius, zBuffer, edgeOffset, smoothBorder);
 				curProblems--;
 				blendProgress = Mathf.InverseLerp (totalProblems, 0, curProblems);
 				designer.blendProgress = Mathf.Round (blendProgress * 100);
@@ -1358,7 +1358,7 @@ public class CiDyGraph : MonoBehaviour
 				for (int i = 0; i < masterGraph.Count; i++) {
 					Mesh nodeMesh = masterGraph [i].mFilter.sharedMesh;
 					if (nodeMesh.vertices.Length > 0)
-						BlendMesh (nodeMesh, masterGraph [i].position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
+						BlendMesh (nodeMesh, masterGraph [i].position, radius, zBuffer, edgeOffset, smoothBorder, true);
 					curProblems--;
 					blendProgress = Mathf.InverseLerp (totalProblems, 0, curProblems);
 					designer.blendProgress = Mathf.Round (blendProgress * 100);
@@ -1387,7 +1387,7 @@ public class CiDyGraph : MonoBehaviour
                     if (!cells[i].cidyLots[j].empty)
                     {
                         List<Vector3> lot = cells[i].cidyLots[j].lotPrint;
-                        BlendPoly(lot, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+                        BlendPoly(lot, radius, zBuffer, edgeOffset, smoothBorder);
                     }
                 }
 
@@ -1397,13 +1397,13 @@ public class CiDyGraph : MonoBehaviour
                     Mesh sideWalkMesh = sideWalks[j].GetComponent<MeshFilter>().sharedMesh;
                     if (sideWalkMesh != null)
                     {
-                        BlendSideWalk(cells[i].transform.position, sideWalkMesh, (float)cells[i].sideWalkWidth, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+                        BlendSideWalk(cells[i].transform.position, sideWalkMesh, cells[i].sideWalkWidth, radius, zBuffer, edgeOffset, smoothBorder);
                     }
 
                     sideWalkMesh = sideWalks[j].transform.Find("CornerWalk" + j).GetComponent<MeshFilter>().sharedMesh;
                     if (sideWalkMesh != null)
                     {
-                        BlendMesh(sideWalkMesh, cells[i].transform.position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
+                        BlendMesh(sideWalkMesh, cells[i].transform.position, radius, zBuffer, edgeOffset, smoothBorder, true);
                     }
                 }
                 curProblems--;
@@ -1418,7 +1418,7 @@ public class CiDyGraph : MonoBehaviour
         {
             Mesh roadMesh = roads[i].GetComponent<MeshFilter>().sharedMesh;
 
-            BlendRoad(roadMesh, roads[i].GetComponent<CiDyRoad>().width, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder);
+            BlendRoad(roadMesh, roads[i].GetComponent<CiDyRoad>().width, radius, zBuffer, edgeOffset, smoothBorder);
             curProblems--;
         }
 
@@ -1435,7 +1435,7 @@ public class CiDyGraph : MonoBehaviour
                 // Nodes with empty meshes are skipped, but they still count towards progress.
                 if (nodeMesh.vertices.Length > 0)
                 {
-                    BlendMesh(nodeMesh, masterGraph[i].position, (int)radius, (float)zBuffer, (float)edgeOffset, (float)smoothBorder, true);
+                    BlendMesh(nodeMesh, masterGraph[i].position, radius, zBuffer, edgeOffset, smoothBorder, true);
                 }
                 curProblems--;
             }

@@ -57,7 +57,7 @@ public class WaypointRoute : MonoBehaviour
 
 	void SpawnItem() {
 		Transform spawn = spawnPoints[Random.Range(0, spawnPoints.Length)];
-		var item = Instantiate(gs.GetRandomBotPrefab(), spawn.position, spawn.rotation) as GameObject;
+		var item = Instantiate(gs.GetRandomBotPrefab(), spawn.position, spawn.rotation);
 
 		if(currentCircuit) {
 			// Bot prefabs need a WaypointProgressTracker whenever a circuit is attached.
