@@ -939,27 +939,27 @@ public class CiDyGraph : MonoBehaviour
         {
             for (int i = 0; i < testNode.adjacentNodes.Count; i++)
             {
-                CiDyNode tmpNum = testNode.adjacentNodes[i];
+                CiDyNode adjNode = testNode.adjacentNodes[i];
                 // We only want to Test Nodes who's Respective Nodes have > 2 AdjNodes
                 // I.E. Are we going to create intersection on our adjacent node
-                if (tmpNum.adjacentNodes.Count > 1)
+                if (adjNode.adjacentNodes.Count > 1)
                 {
-                    if (AngleTest(tmpNum, testNode, newPos))
+                    if (AngleTest(adjNode, testNode, newPos))
                         return true;
                 }
 
-                CiDyNode tmpNum2 = null;
+                CiDyNode nextAdjNode = null;
                 // Index our Node Cycle at the Appropriate Spot so we cycle from Last to First
                 if (i == index)
-                    tmpNum2 = testNode.adjacentNodes[0];
+                    nextAdjNode = testNode.adjacentNodes[0];
                 else
-                    tmpNum2 = testNode.adjacentNodes[i + 1];
+                    nextAdjNode = testNode.adjacentNodes[i + 1];
 
                 // AdjNode Candidate Direction
-                Vector3 curNodeDir = (tmpNum.position - newPos).normalized;
+                Vector3 curNodeDir = (adjNode.position - newPos).normalized;
 
                 // Graph Node-to-Node Candidate Direction
-                Vector3 tListDir = (tmpNum2.position - newPos).normalized;
+                Vector3 tListDir = (nextAdjNode.position - newPos).normalized;
 
                 // Calculate the Angles between the Normals of our Edge Nodes and Candidates
                 float tmpAngle = Vector3.Angle(curNodeDir, tListDir);
@@ -1555,11 +1555,11 @@ public class CiDyGraph : MonoBehaviour
             {
                 // The window's first index walks world z and its second walks world x, matching
                 // the [row, column] order of the GetHeights array.
-                float worldZ = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + z);
-                float worldY = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + x);
+                float worldX = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + z);
+                float worldZ = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + x);
 
                 //Store World Position Vector3 in VI Class
-                Vector3 worldVector = new Vector3(worldZ, 0, worldY);
+                Vector3 worldVector = new Vector3(worldX, 0, worldZ);
 
                 if (CiDyUtils.PointInsidePolygon(vertices, worldVector))
                 {
@@ -1778,11 +1778,11 @@ public class CiDyGraph : MonoBehaviour
         {
             for (int z = 0; z < radius; z++)
             {
-                float worldZ = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + z);
-                float worldY = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + x);
+                float worldX = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + z);
+                float worldZ = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + x);
 
                 //Store World Position Vector3 in VI Class
-                Vector3 worldVector = new Vector3(worldZ, 0, worldY);
+                Vector3 worldVector = new Vector3(worldX, 0, worldZ);
 
                 if (CiDyUtils.PointInsidePolygon(poly, worldVector))
                 {
@@ -2022,13 +2022,13 @@ public class CiDyGraph : MonoBehaviour
             {
                 for (int j = 0; j < radius; j++)
                 {
-                    float worldZ = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + j);
+                    float worldX = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + j);
                     float heightValue = blendedHeights[i, j] * tSize.y + tPos.y;
-                    float worldY = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + i);
+                    float worldZ = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + i);
 
-                    meshProbe[index] = new Vector3(worldZ, heightValue, worldY);
+                    meshProbe[index] = new Vector3(worldX, heightValue, worldZ);
 
-                    Vector3 v3 = new Vector3(worldZ, 0, worldY);
+                    Vector3 v3 = new Vector3(worldX, 0, worldZ);
                     Vector3 flatMid1 = new Vector3(lineMid1.x, 0, lineMid1.z);
                     Vector3 flatMid2 = new Vector3(lineMid2.x, 0, lineMid2.z);
 
@@ -2167,13 +2167,13 @@ public class CiDyGraph : MonoBehaviour
             {
                 for (int j = 0; j < radius; j++)
                 {
-                    float worldZ = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + j);
+                    float worldX = (((float)w / tSize.x) / hmRes) + tPos.x + tScale.x * ((xBase - offset) + j);
                     float heightValue = blendedHeights[i, j] * tSize.y + tPos.y;
-                    float worldY = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + i);
+                    float worldZ = (((float)h / tSize.z) / hmRes) + tPos.z + tScale.z * ((zBase - offset) + i);
 
-                    meshProbe[index] = new Vector3(worldZ, heightValue, worldY);
+                    meshProbe[index] = new Vector3(worldX, heightValue, worldZ);
 
-                    Vector3 v3 = new Vector3(worldZ, 0, worldY);
+                    Vector3 v3 = new Vector3(worldX, 0, worldZ);
 
                     float dst = CiDyUtils.DistanceToLine(v3, lineMid1, lineMid2, ref dot1, ref distanceToLine);
 
