@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Cycles, cells, lots and terrain blending (city framework part 2), through the designer's calls on
+// Cycles, cells, lots and terrain blending, through the designer's calls on
 // the city scene: nodes placed on the terrain with NewMasterNode, joined with ConnectNodes.
 public class CellTests : SceneTest
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The city designer's calls on nodes, roads and paths (issue 5), on the CityScene terrain with its
+// The city designer's calls on nodes, roads and paths, on the CityScene terrain with its
 // hill at (500, _, 500).
 public class CityTests : SceneTest
 {

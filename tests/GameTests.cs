@@ -46,7 +46,7 @@ public abstract class GameSceneTest : SceneTest
     }
 }
 
-// The game's jobs 1-8 (issue 3), driven as the engine drives them: frames, trigger messages, presses.
+// The game's scripts, driven as the engine drives them: frames, trigger messages, presses.
 public class GameTests : GameSceneTest
 {
     [Fact]

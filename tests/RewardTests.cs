@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Rewarded videos, locks, the shop and the currency (issue 4), through the real
+// Rewarded videos, locks, the shop and the currency, through the real
 // RewardedVideoController and the AdMob stand-in.
 public class RewardTests : GameSceneTest
 {
